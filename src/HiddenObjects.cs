@@ -79,20 +79,18 @@ public class HiddenObjects : MonoBehaviour
 		m_HiddenObjectsArray[i] = false;
 		
 		// Check if all objects are collected
-		bool victory = false;
+		bool objectLeft = false;
 		for( int itemIndex = 0; itemIndex < m_TotalObjects; ++itemIndex )
 		{
 			if( m_HiddenObjectsArray[itemIndex] )
 			{
-				// True here means an object is still uncollected, so the win check below runs only
-				// once every entry is false.
-				victory = true;
+				objectLeft = true;
 				break;
 			}
 		}
 		
 		// Check if we should trigger victory
-		if( !victory )
+		if( !objectLeft )
 		{
 			// The item is checked only at the moment the last object is removed. If it is not in
 			// the scene then, no win is raised until RemoveObject is called again.
