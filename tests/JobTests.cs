@@ -10,7 +10,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job of ../shared/JOBS.md, then the rules they rest on, through the example's own scene.
+/// One test for each thing the scripts do, then the rules they rest on, through the example's own scene.
 /// </summary>
 public class JobTests
 {
